@@ -20,12 +20,13 @@ namespace PayrollServer
         /// </summary>
         public static ServiceHost Start(int port, string service, TextWriter log)
         {
+            string address = "net.tcp://localhost:" + port + "/" + service;
             PayrollService.Log = TextWriter.Synchronized(log);
             ServiceHost host = new ServiceHost(typeof(PayrollService));
-            host.AddServiceEndpoint(typeof(IPayrollService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/" + service);
+            host.AddServiceEndpoint(typeof(IPayrollService), new NetTcpBinding(SecurityMode.None), address);
             host.Description.Behaviors.Find<System.ServiceModel.Description.ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
             host.Open();
-            PayrollService.Log.WriteLine("listening on net.tcp://localhost:" + port + "/" + service);
+            PayrollService.Log.WriteLine("listening on " + address);
             return host;
         }
     }
