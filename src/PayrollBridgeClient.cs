@@ -514,7 +514,11 @@ namespace PayrollBridge
         { 
             g_valueA = valueA; 
             g_valueB = valueB;
-            // This replaces com with a new channel, and every later call uses it.
+            // This replaces com with a new channel, and every later call uses it. The old channel
+            // is aborted first so it releases its connection; a reconnect replaces it when it is
+            // faulted or its server is gone, where Close would throw.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IPayrollService>(valueA, valueB).Channel;
         }
 
