@@ -12,7 +12,7 @@ namespace PayrollBridge
     [ComVisible(true),Guid("B817BDF5-2814-4056-A975-EC309BABEB92")]
     public interface IPayrollBridge
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string address, string service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

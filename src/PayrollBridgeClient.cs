@@ -252,8 +252,8 @@ namespace PayrollBridge
         /// <summary>
         /// The arguments of the last Set_Appserver call, kept so the channel can be rebuilt.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_address;
+        private string g_service;
 
         /// <summary>
         /// Rebuilds the channel from the stored arguments, then logs in again with the last login
@@ -262,7 +262,7 @@ namespace PayrollBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_address, g_service);
 
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -510,16 +510,16 @@ namespace PayrollBridge
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB) 
+        public void Set_Appserver(string address, string service) 
         { 
-            g_valueA = valueA; 
-            g_valueB = valueB;
+            g_address = address; 
+            g_service = service;
             // This replaces com with a new channel, and every later call uses it. The old channel
             // is aborted first so it releases its connection; a reconnect replaces it when it is
             // faulted or its server is gone, where Close would throw.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IPayrollService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IPayrollService>(address, service).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
