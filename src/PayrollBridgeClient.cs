@@ -8,7 +8,7 @@ using PayrollBridge.ServiceReference;
 namespace PayrollBridge
 {
     /// <summary>
-    /// COM entry point for older clients. Each call is forwarded to the WCF channel in com, and
+    /// COM entry point for older clients. Each call is forwarded to the WCF channel, and
     /// every failure reaches the caller as a COMException. Set_Appserver and ProgramLogin must run
     /// first, because the reconnect paths replay the address and login data they store.
     /// </summary>
@@ -28,7 +28,7 @@ namespace PayrollBridge
             // CommunicationException and needs its own catch.
             try
             {
-                object resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object resultado = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is returned as DBNull so the COM client receives a Null variant
                 // instead of an empty reference.
                 return resultado == null ? DBNull.Value : resultado;
@@ -42,13 +42,13 @@ namespace PayrollBridge
                 // The call is retried once on a fresh channel after logging in again. The retry
                 // runs outside the try, so a second failure reaches the caller unwrapped.
                 InicializaServer();
-                object resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object resultado = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return resultado == null ? DBNull.Value : resultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object resultado = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return resultado == null ? DBNull.Value : resultado;
             }
             catch (Exception ex)
@@ -69,7 +69,7 @@ namespace PayrollBridge
             object[] pParams = Params is object[] && !(Params is DBNull) ? (object[])Params : new object[]{Params};
             try
             {
-                object resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                object resultado = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 // On success the caller's Params is always reset to an empty string. The values
                 // the server returns in pParams are not passed back.
                 Params = "";
@@ -82,14 +82,14 @@ namespace PayrollBridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                object resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                object resultado = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
                 return resultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object resultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
+                object resultado = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
                 Params = "";
                 return resultado;
             }
@@ -107,7 +107,7 @@ namespace PayrollBridge
             object[] pData = Data is DBNull ? new object[] { "" } : (object[])Data;
             try
             {
-                object resultado = com.AS_DataRequest(ProviderName, pData);
+                object resultado = channel.AS_DataRequest(ProviderName, pData);
                 return resultado;
             }
             catch (FaultException ex)
@@ -119,7 +119,7 @@ namespace PayrollBridge
                 // Only connection loss is retried in this method. A timeout is reported with the
                 // fixed text in InactivityMessage.
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, pData);
+                return channel.AS_DataRequest(ProviderName, pData);
             }
             catch (TimeoutException ex)
             {
@@ -135,7 +135,7 @@ namespace PayrollBridge
         {
             try
             {
-                object resultado = com.AS_GetProviderNames();
+                object resultado = channel.AS_GetProviderNames();
                 return resultado;
             }
             catch (FaultException ex)
@@ -145,7 +145,7 @@ namespace PayrollBridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
@@ -161,7 +161,7 @@ namespace PayrollBridge
         {
             try
             {
-                object resultado = com.AS_GetParams(ProviderName, ref OwnerData);
+                object resultado = channel.AS_GetParams(ProviderName, ref OwnerData);
                 return resultado;
             }
             catch (FaultException ex)
@@ -171,7 +171,7 @@ namespace PayrollBridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -187,7 +187,7 @@ namespace PayrollBridge
         {
             try
             {
-                object resultado = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                object resultado = channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
                 return resultado;
             }
             catch (FaultException ex)
@@ -197,7 +197,7 @@ namespace PayrollBridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -215,7 +215,7 @@ namespace PayrollBridge
             {
                 // This call has no reconnect path. Connection loss and timeout are both reported
                 // straight to the caller.
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -241,7 +241,7 @@ namespace PayrollBridge
         /// </summary>
         private string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
-        private IPayrollService com;
+        private IPayrollService channel;
         /// <summary>
         /// The last login input, replayed by InicializaServer when it reconnects.
         /// </summary>
@@ -280,7 +280,7 @@ namespace PayrollBridge
                 object[] pDataIN = (object[])p_data_in;
 
                 object[] pDataOUT;
-                int resultado = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int resultado = channel.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return resultado;
             }
@@ -322,7 +322,7 @@ namespace PayrollBridge
                 object[] _pDataOUT;
                 // On success the out array is passed on unchanged, and the server's return code is
                 // returned unchanged.
-                int resultado = com.Generic(pData, out _pDataOUT);
+                int resultado = channel.Generic(pData, out _pDataOUT);
                 pDataOUT = _pDataOUT;
                 return resultado;
             }
@@ -348,7 +348,7 @@ namespace PayrollBridge
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -372,7 +372,7 @@ namespace PayrollBridge
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException ex)
             {
@@ -398,7 +398,7 @@ namespace PayrollBridge
             {
                 object[] _pArrPrograma = (object[])pArrPrograma;
                 object[] _pDataOUT;
-                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                channel.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
                 pDataOUT = _pDataOUT;
             }
             catch (FaultException ex)
@@ -424,7 +424,7 @@ namespace PayrollBridge
             try
             {
                 object[] _pDataIN = (object[])pDataIN;
-                int resultado = com.GenerarRMT(_pDataIN);
+                int resultado = channel.GenerarRMT(_pDataIN);
                 return resultado;
             }
             catch (FaultException ex)
@@ -450,7 +450,7 @@ namespace PayrollBridge
             try
             {
                 object[] _pDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(_pDataIN);
+                channel.AsignaEmpresa(_pDataIN);
             }
             catch (FaultException ex)
             {
@@ -476,7 +476,7 @@ namespace PayrollBridge
             {
                 object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
-                int resultado = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int resultado = channel.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return resultado;
             }
@@ -491,7 +491,7 @@ namespace PayrollBridge
                 InicializaServer();
                 object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
-                int resultado = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int resultado = channel.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return resultado;
             }
@@ -500,7 +500,7 @@ namespace PayrollBridge
                 InicializaServer();
                 object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
-                int resultado = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int resultado = channel.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return resultado;
             }
@@ -514,12 +514,12 @@ namespace PayrollBridge
         { 
             g_address = address; 
             g_service = service;
-            // This replaces com with a new channel, and every later call uses it. The old channel
+            // This replaces channel with a new one, and every later call uses it. The old channel
             // is aborted first so it releases its connection; a reconnect replaces it when it is
             // faulted or its server is gone, where Close would throw.
-            if (com != null)
-                ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IPayrollService>(address, service).Channel;
+            if (channel != null)
+                ((IClientChannel)channel).Abort();
+            channel = new ServiceWrapper<IPayrollService>(address, service).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
@@ -530,11 +530,11 @@ namespace PayrollBridge
         public void Dispose()
         {
             // Close on a faulted channel throws, so a faulted channel is aborted instead.
-            if (com != null)
-                if (((IClientChannel)com).State == CommunicationState.Faulted)
-                    ((IClientChannel)com).Abort();
+            if (channel != null)
+                if (((IClientChannel)channel).State == CommunicationState.Faulted)
+                    ((IClientChannel)channel).Abort();
                 else
-                    ((IClientChannel)com).Close();
+                    ((IClientChannel)channel).Close();
         }
     }
 }
