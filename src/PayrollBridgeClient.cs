@@ -66,7 +66,7 @@ namespace PayrollBridge
             if (Params is DBNull) Params = "";
             // The contract needs object[], so any non-array value, such as a single string or
             // number, is wrapped as a one-element array.
-            object[] pParams = Params is object[] && !(Params is DBNull) ? (object[])Params : new object[]{Params};
+            object[] pParams = Params is object[] ? (object[])Params : new object[]{Params};
             try
             {
                 object resultado = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pParams, ref OwnerData);
@@ -107,8 +107,7 @@ namespace PayrollBridge
             object[] pData = Data is DBNull ? new object[] { "" } : (object[])Data;
             try
             {
-                object resultado = channel.AS_DataRequest(ProviderName, pData);
-                return resultado;
+                return channel.AS_DataRequest(ProviderName, pData);
             }
             catch (FaultException ex)
             {
@@ -135,8 +134,7 @@ namespace PayrollBridge
         {
             try
             {
-                object resultado = channel.AS_GetProviderNames();
-                return resultado;
+                return channel.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -161,8 +159,7 @@ namespace PayrollBridge
         {
             try
             {
-                object resultado = channel.AS_GetParams(ProviderName, ref OwnerData);
-                return resultado;
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -187,8 +184,7 @@ namespace PayrollBridge
         {
             try
             {
-                object resultado = channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return resultado;
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -396,9 +392,8 @@ namespace PayrollBridge
         {
             try
             {
-                object[] _pArrPrograma = (object[])pArrPrograma;
                 object[] _pDataOUT;
-                channel.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                channel.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
                 pDataOUT = _pDataOUT;
             }
             catch (FaultException ex)
@@ -423,9 +418,7 @@ namespace PayrollBridge
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                int resultado = channel.GenerarRMT(_pDataIN);
-                return resultado;
+                return channel.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -449,8 +442,7 @@ namespace PayrollBridge
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
-                channel.AsignaEmpresa(_pDataIN);
+                channel.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -474,9 +466,8 @@ namespace PayrollBridge
         {
             try
             {
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
-                int resultado = channel.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int resultado = channel.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return resultado;
             }
@@ -486,21 +477,17 @@ namespace PayrollBridge
             }
             catch (CommunicationException)
             {
-                // This retry recasts pDataIN because the variables declared in the try block are
-                // not in scope here.
                 InicializaServer();
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
-                int resultado = channel.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int resultado = channel.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return resultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] _pDataIN = (object[])pDataIN;
                 object[] _pDataOUT;
-                int resultado = channel.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                int resultado = channel.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return resultado;
             }
